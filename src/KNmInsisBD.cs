@@ -119,15 +119,15 @@ namespace KNmInsisBD
         /// <summary>
         /// Rebuilds the channel from the endpoint values saved by Set_Appserver and replays the
         /// last input passed to ProgramLogin. Both must have been called at least once before any
-        /// retry. A connection failure during this login does not throw, because ProgramLogin turns
-        /// it into a 0 result, so the retried call still runs on the new channel.
+        /// retry. A login that does not return 1, a connection failure during it included (ProgramLogin
+        /// turns that into a 0 result), throws its error text, so the call is not sent again.
         /// </summary>
         private void InicializaServer()
         {            
             Set_Appserver(g_valueA, g_valueB);
-            // Compares the login result with 1 and throws the server's error text as a
+            // A login result other than 1 throws the server's error text as a
             // COMException, so the original call is not retried.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 1)
                 throw new COMException(g_Txterror);
         }       
 

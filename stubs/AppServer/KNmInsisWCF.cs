@@ -74,6 +74,19 @@ namespace AppServer
             return text.ToString();
         }
 
+        /// <summary>
+        /// Una columna de la consulta, valores separados por ';'.
+        /// </summary>
+        static string Joined(string sql, int column)
+        {
+            List<string> names = new List<string>();
+            lock (db)
+                using (SqliteDataReader reader = Command(sql, db).ExecuteReader())
+                    while (reader.Read())
+                        names.Add(reader.GetString(column));
+            return string.Join(";", names);
+        }
+
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             sesion = pDataIN.Length > 1 && !string.IsNullOrEmpty(Convert.ToString(pDataIN[0])) && !string.IsNullOrEmpty(Convert.ToString(pDataIN[1]));
@@ -119,12 +132,7 @@ namespace AppServer
         public object AS_GetProviderNames()
         {
             Check();
-            List<string> names = new List<string>();
-            lock (db)
-                using (SqliteDataReader reader = Command("select name from sqlite_master where type = 'table'", db).ExecuteReader())
-                    while (reader.Read())
-                        names.Add(reader.GetString(0));
-            return string.Join(";", names);
+            return Joined("select name from sqlite_master where type = 'table'", 0);
         }
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
@@ -159,12 +167,7 @@ namespace AppServer
         public object AS_GetParams(string ProviderName, ref object OwnerData)
         {
             Check();
-            List<string> names = new List<string>();
-            lock (db)
-                using (SqliteDataReader reader = Command("pragma table_info(" + Table(ProviderName) + ")", db).ExecuteReader())
-                    while (reader.Read())
-                        names.Add(reader.GetString(1));
-            return string.Join(";", names);
+            return Joined("pragma table_info(" + Table(ProviderName) + ")", 1);
         }
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)

@@ -25,8 +25,7 @@ namespace AppServer
 
         public static void Main(string[] args)
         {
-            Start(int.Parse(args[0]));
-            Console.WriteLine("KNmInsisWCF en net.tcp://localhost:" + args[0] + "/KNmInsisWCF");
+            Console.WriteLine("KNmInsisWCF en " + Start(int.Parse(args[0])).BaseAddresses[0]);
             Thread.Sleep(Timeout.Infinite);
         }
     } //// End of Class Program

@@ -132,9 +132,10 @@ namespace KNmInsisBD
         }       
 
         /// <summary>
-        /// Sends a dataset delta to the server. On a dropped connection or a timeout it logs in
-        /// again and sends the same call once more. A null result comes back as DBNull so the COM
-        /// caller always gets a value.
+        /// Sends a dataset delta to the server. On a dropped connection it logs in again and sends
+        /// the same call once more. After a timeout it logs in again but reports the inactivity
+        /// message instead of sending the call again, because the server may already have applied
+        /// the delta. A null result comes back as DBNull so the COM caller always gets a value.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {               
@@ -160,12 +161,11 @@ namespace KNmInsisBD
                 object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);                
                 return (result != null) ? result : DBNull.Value;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException TE)
             {
-                //Reinicializa los valores del servidor y envia nuevamente la consulta.
+                //Reinicializa los valores del servidor sin enviar de nuevo la consulta.
                 InicializaServer();
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);                
-                return (result != null) ? result : DBNull.Value;
+                throw new COMException(TE.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -733,13 +733,15 @@ namespace KNmInsisBD
 
         /// <summary>
         /// Must be called before any other member, because com stays null until then. The values
-        /// are kept so that InicializaServer can rebuild the channel. Each call replaces the
-        /// channel without closing the previous one.
+        /// are kept so that InicializaServer can rebuild the channel. Each call aborts the
+        /// previous channel and replaces it.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ValreviaDiscovery.ServiceWrapper<ServiceReference.IKNmInsisWCF>(valueA, valueB).Channel;
         }
 

@@ -3,7 +3,11 @@ namespace KNmInsisBD.Tests
     using System;
     using System.Net;
     using System.Net.Sockets;
+    using System.Reflection;
     using System.Runtime.InteropServices;
+    using System.Runtime.Remoting;
+    using System.Runtime.Remoting.Messaging;
+    using System.Runtime.Remoting.Proxies;
     using System.ServiceModel;
     using Xunit;
 
@@ -34,6 +38,37 @@ namespace KNmInsisBD.Tests
             Host.Abort();
         }
     } //// End of Class ServerFixture
+
+    /// <summary>
+    /// Canal que entrega cada llamada al servidor y luego lanza TimeoutException en las del
+    /// servicio, como una respuesta que no llega.
+    /// </summary>
+    class SinRespuesta : RealProxy, IRemotingTypeInfo
+    {
+        readonly object canal;
+
+        public SinRespuesta(object canal) : base(typeof(ServiceReference.IKNmInsisWCF))
+        {
+            this.canal = canal;
+        }
+
+        public string TypeName { get; set; }
+
+        public bool CanCastTo(Type type, object o)
+        {
+            return type.IsInstanceOfType(canal);
+        }
+
+        public override IMessage Invoke(IMessage msg)
+        {
+            IMethodCallMessage call = (IMethodCallMessage)msg;
+            object[] args = call.Args;
+            object result = call.MethodBase.Invoke(canal, args);
+            if (call.MethodBase.DeclaringType == typeof(ServiceReference.IKNmInsisWCF))
+                return new ReturnMessage(new TimeoutException(), call);
+            return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
+        }
+    } //// End of Class SinRespuesta
 
     public class KNmInsisTests : IClassFixture<ServerFixture>
     {
@@ -141,6 +176,10 @@ namespace KNmInsisBD.Tests
             knm.AS_Execute("Escr", "update Escr set nombre = 'n'", ref parametros, ref owner);
             Assert.Equal(2, owner);
             Assert.Equal(new object[] { 1L, "n", 2L, "n" }, Sql(knm, "select * from Escr order by id"));
+            FieldInfo com = typeof(KNmInsis).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance);
+            com.SetValue(knm, new SinRespuesta(com.GetValue(knm)).GetTransparentProxy());
+            Assert.Throws<COMException>(() => knm.AS_ApplyUpdates("Escr", "3\ttres\n", 0, out errores, ref owner));
+            Assert.Equal(new object[] { 3L }, Sql(knm, "select count(*) from Escr"));
             knm.Dispose();
         }
 

@@ -105,7 +105,7 @@ namespace KNmInsisBD
     public class KNmInsis: IKNmInsis, IAppServer, IDisposable
     {
         private ServiceReference.IKNmInsisWCF com = null;
-        string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
                  
         object g_data_in;
         object g_data_out;
@@ -165,7 +165,7 @@ namespace KNmInsisBD
             {
                 //Reinicializa los valores del servidor sin enviar de nuevo la consulta.
                 InicializaServer();
-                throw new COMException(TE.GetType().FullName + Message);
+                throw new COMException(TE.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -262,7 +262,7 @@ namespace KNmInsisBD
             }
             catch (System.TimeoutException TE)
             {
-                throw new COMException(TE.GetType().FullName + Message);
+                throw new COMException(TE.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -293,7 +293,7 @@ namespace KNmInsisBD
             }
             catch (System.TimeoutException TE)
             {
-                throw new COMException(TE.GetType().FullName + Message);
+                throw new COMException(TE.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -323,7 +323,7 @@ namespace KNmInsisBD
             }
             catch (System.TimeoutException TE)
             {
-                throw new COMException(TE.GetType().FullName + Message);
+                throw new COMException(TE.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -353,7 +353,7 @@ namespace KNmInsisBD
             }
             catch (System.TimeoutException TE)
             {
-                throw new COMException(TE.GetType().FullName + Message);
+                throw new COMException(TE.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -381,7 +381,7 @@ namespace KNmInsisBD
             }
             catch (System.TimeoutException TE)
             {           
-                throw new COMException(TE.GetType().FullName + Message);
+                throw new COMException(TE.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -460,11 +460,11 @@ namespace KNmInsisBD
             }
             catch (System.ServiceModel.CommunicationException CM)
             {
-                throw new COMException(CM.GetType().FullName + Message);
+                throw new COMException(CM.GetType().FullName + MensajeInactividad);
             }
             catch (System.TimeoutException TE)
             {
-                throw new COMException(TE.GetType().FullName + Message);
+                throw new COMException(TE.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -489,11 +489,11 @@ namespace KNmInsisBD
             }
             catch (System.ServiceModel.CommunicationException CM)
             {
-                throw new COMException(CM.GetType().FullName + "  " + Message);
+                throw new COMException(CM.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException TE)
             {
-                throw new COMException(TE.GetType().FullName + "  "+Message);
+                throw new COMException(TE.GetType().FullName + "  "+MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -518,11 +518,11 @@ namespace KNmInsisBD
             }
             catch (System.ServiceModel.CommunicationException CM)
             {
-                throw new COMException(CM.GetType().FullName + "  " + Message);
+                throw new COMException(CM.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException TE)
             {
-                throw new COMException(TE.GetType().FullName + "  " + Message);
+                throw new COMException(TE.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -550,11 +550,11 @@ namespace KNmInsisBD
             }
             catch (System.ServiceModel.CommunicationException CM)
             {
-                throw new COMException(CM.GetType().FullName + "  " + Message);
+                throw new COMException(CM.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException TE)
             {
-                throw new COMException(TE.GetType().FullName + "  " + Message);
+                throw new COMException(TE.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -580,11 +580,11 @@ namespace KNmInsisBD
             }
             catch (System.ServiceModel.CommunicationException CM)
             {
-                throw new COMException(CM.GetType().FullName + "  " + Message);
+                throw new COMException(CM.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException TE)
             {
-                throw new COMException(TE.GetType().FullName + "  " + Message);
+                throw new COMException(TE.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -609,11 +609,11 @@ namespace KNmInsisBD
             }
             catch (System.ServiceModel.CommunicationException CM)
             {
-                throw new COMException(CM.GetType().FullName + "  " + Message);
+                throw new COMException(CM.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException TE)
             {
-                throw new COMException(TE.GetType().FullName + "  " + Message);
+                throw new COMException(TE.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -687,11 +687,11 @@ namespace KNmInsisBD
             }
             catch (System.ServiceModel.CommunicationException CM)
             {
-                throw new COMException(CM.GetType().FullName + "  " + Message);
+                throw new COMException(CM.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException TE)
             {
-                throw new COMException(TE.GetType().FullName + "  " + Message);
+                throw new COMException(TE.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -718,11 +718,11 @@ namespace KNmInsisBD
             }
             catch (System.ServiceModel.CommunicationException CM)
             {
-                throw new COMException(CM.GetType().FullName + "  " + Message);
+                throw new COMException(CM.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException TE)
             {
-                throw new COMException(TE.GetType().FullName + "  " + Message);
+                throw new COMException(TE.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {

@@ -4,7 +4,6 @@ namespace KNmInsisBD
     using System.ServiceModel;
     using System.Runtime.InteropServices;
     using Midas;
-    using System.ServiceModel.Channels;   
 
     /// <summary>
     /// Interface base del componente.
@@ -187,7 +186,7 @@ namespace KNmInsisBD
             if (Params is DBNull)
                 Params = "";
             object[] asParams;
-            if (Params is object[] && !(Params is DBNull))            
+            if (Params is object[])            
                 asParams = (object[])Params;            
             else
             {
@@ -399,10 +398,8 @@ namespace KNmInsisBD
             try
             {
                 g_data_in = p_data_in;
-                object[] pDataIN = (object[])p_data_in;
                 object[] pDataOUT;
-                int retorno;
-                retorno = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                int retorno = com.ProgramLogin((object[])p_data_in, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
                 return retorno;
             }
@@ -539,9 +536,8 @@ namespace KNmInsisBD
         {
             try
             {
-                object[] pProgramas = (object[])pArrPrograma;
                 object[] pDataOUTws;
-                com.BuscarPathProgramaArreglo(pProgramas, pStParams, pStTipUsua, pStCodUsua, out pDataOUTws);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUTws);
                 pDataOUT = pDataOUTws; // WS no puede recibir como parámetro object (COM)
             }
             catch (System.ServiceModel.FaultException FE)
@@ -570,9 +566,7 @@ namespace KNmInsisBD
         {
             try
             {
-                object[] pDatos = (object[])pDataIN;
-                int procesamiento = com.GenerarRMT(pDatos);
-                return procesamiento;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException FE)
             {
@@ -600,8 +594,7 @@ namespace KNmInsisBD
         {
             try
             {
-                object[] pDatos = (object[])pDataIN;
-                com.AsignaEmpresa(pDatos);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException FE)
             {
@@ -631,9 +624,8 @@ namespace KNmInsisBD
         {
             try
             {
-                object[] pDatos = (object[])pDataIN;
                 object[] pDataOUTws;
-                int procesamiento = com.EjecutarSQL(pDatos, out pDataOUTws, out pStError);
+                int procesamiento = com.EjecutarSQL((object[])pDataIN, out pDataOUTws, out pStError);
                 pDataOUT = pDataOUTws; // WS no puede recibir como parámetro object (COM)
                 return procesamiento;
             }
@@ -644,20 +636,16 @@ namespace KNmInsisBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                // The input is cast again because the local from the try block is out of scope
-                // here.
-                object[] pDatos = (object[])pDataIN;
                 object[] pDataOUTws;
-                int procesamiento = com.EjecutarSQL(pDatos, out pDataOUTws, out pStError);
+                int procesamiento = com.EjecutarSQL((object[])pDataIN, out pDataOUTws, out pStError);
                 pDataOUT = pDataOUTws; // WS no puede recibir como parámetro object (COM)
                 return procesamiento;
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
-                object[] pDatos = (object[])pDataIN;
                 object[] pDataOUTws;
-                int procesamiento = com.EjecutarSQL(pDatos, out pDataOUTws, out pStError);
+                int procesamiento = com.EjecutarSQL((object[])pDataIN, out pDataOUTws, out pStError);
                 pDataOUT = pDataOUTws; // WS no puede recibir como parámetro object (COM)
                 return procesamiento;
             }
@@ -675,9 +663,8 @@ namespace KNmInsisBD
         {
             try
             {                
-                object[] pDataINws = (object[])pDataIn;
                 object[] pDataOUTws;
-                int procesamiento = com.procesar(pDataINws, out pDataOUTws, out pStEror);
+                int procesamiento = com.procesar((object[])pDataIn, out pDataOUTws, out pStEror);
                 pDataOut = pDataOUTws; // WS no puede recibir como parámetro object (COM)
                 return procesamiento;
             }
@@ -706,9 +693,8 @@ namespace KNmInsisBD
         {
             try
             {
-                object[] pDataINws = (object[])pDataIn;
                 object[] pDataOUTws;
-                int procesamiento = com.progreso(pDataINws, out pDataOUTws, out pStError);
+                int procesamiento = com.progreso((object[])pDataIn, out pDataOUTws, out pStError);
                 pDataOut = pDataOUTws; // WS no puede recibir como parámetro object (COM)
                 return procesamiento;
             }
